@@ -9,15 +9,24 @@ using System.Linq;
 using Xamarin.Essentials;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace PriviTia.Tests
 {
-    [Collection("Preferences")]
-    public class SharedTests
+    /// <summary>
+    /// The shared app's rules, each on preferences of its own (the phone's are put back after).
+    /// </summary>
+    public class SharedTests : IDisposable
     {
+        readonly string preferences = Preferences.FilePath;
+
+        public SharedTests() => Preferences.FilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+
+        public void Dispose() => Preferences.FilePath = preferences;
+
         [Fact]
         public void BasicAuthorizationHeaderComesFromTheStoredLogin()
         {
-            Preferences.FilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
             Assert.Null(Settings.GetBasicAuthorizationHeader());
 
             Settings.Username = "a";
@@ -31,7 +40,6 @@ namespace PriviTia.Tests
         [Fact]
         public void ResourcesHoldTheStreamsServicesMenuAndAds()
         {
-            Preferences.FilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
             Assert.Equal(RadioStreamQuality.Standard, Settings.Quality);
             Assert.Equal("http://localhost:5080/stream/128", Settings.Source.Url.ToString());
             Assert.Single(RadioStreamCollection.Sources.Values, s => s.IsPremium);
