@@ -3,7 +3,6 @@
 // main looper.
 using System;
 using System.IO;
-using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -39,7 +38,6 @@ namespace Xamarin.Forms
         sealed class PlatformServices : IPlatformServices
         {
             static readonly Looper looper = Looper.MainLooper;
-            static readonly HttpClient http = new HttpClient();
 
             public bool IsInvokeRequired => !looper.IsCurrentThread;
 
@@ -74,7 +72,7 @@ namespace Xamarin.Forms
 
             public Color GetNamedColor(string name) => Color.Default;
 
-            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
+            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Java.Net.Http.Client.GetStreamAsync(uri, cancellationToken);
 
             public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on the stand-in.");
 

@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android's FormsAppCompatActivity: the activity that shows a
 // Xamarin.Forms application. Its page is drawn as text on the Screen (ReadScreen, PrintScreen),
-// touched by name (Tap, Swipe, Back), its alerts, action sheets and prompts are asked on the Screen
+// touched by name (Tap, Swipe, Back), its alerts and action sheets are asked on the Screen
 // and answered by the next typed line, and the activity's lifecycle reaches the application.
 using System;
 using System.Collections.Generic;
@@ -38,7 +38,6 @@ namespace Xamarin.Forms.Platform.Android
             Current = this;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, OnAlert);
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, OnActionSheet);
-            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, OnPrompt);
             application.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName == nameof(Application.MainPage))
@@ -84,7 +83,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
-            MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             if (Current == this)
                 Current = null;
             base.OnDestroy();
@@ -112,13 +110,7 @@ namespace Xamarin.Forms.Platform.Android
                 answer => args.SetResult(answer ?? args.Cancel));
         }
 
-        void OnPrompt(Page sender, PromptArguments args)
-        {
-            _ = AskAsync(new[] { $"[prompt] {args.Title}: {args.Message} [{args.InitialValue}] (type the text, or {args.Cancel})" }, null,
-                answer => args.SetResult(answer == args.Cancel ? null : answer));
-        }
-
-        /// <summary>Shows a dialog and answers it with the first typed line naming a button (any line without buttons).</summary>
+        /// <summary>Shows a dialog and answers it with the first typed line naming a button.</summary>
         static async Task AskAsync(IEnumerable<string> lines, string[] buttons, Action<string> answer)
         {
             foreach (var line in lines)
@@ -126,7 +118,7 @@ namespace Xamarin.Forms.Platform.Android
             while (true)
             {
                 var typed = (await Screen.ReadLineAsync())?.Trim();
-                var button = buttons is null || typed is null ? typed : buttons.FirstOrDefault(b => string.Equals(b, typed, StringComparison.OrdinalIgnoreCase));
+                var button = typed is null ? null : buttons.FirstOrDefault(b => string.Equals(b, typed, StringComparison.OrdinalIgnoreCase));
                 if (button != null || typed is null)
                 {
                     Looper.MainLooper.Post(() => answer(button));
