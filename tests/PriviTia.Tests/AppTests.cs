@@ -243,13 +243,22 @@ namespace PriviTia.Tests
             Phone.Tap("Backstage: Iron Valley");
             Phone.Tap("Play", 2);
             Phone.WaitFor("[Pause]");
+            Phone.Eventually(() => Phone.Notification(202)?.ToString() == "PriviTia | Backstage: Iron Valley | actions: Pause");
             Phone.Tap("Forward");
             Phone.WaitFor("00:1");
+
+            Looper.MainLooper.Run(Phone.Notification(202).Actions.Single().ActionIntent.Send);
+            Phone.Eventually(() => Phone.Activity.ReadScreen().Contains("[Play]"));
+            var progress = Phone.Activity.ReadScreen().Single(line => line.Contains("[progress"));
+            Thread.Sleep(1500);
+            Assert.Contains(progress, Phone.Activity.ReadScreen());
+
+            Phone.Tap("Play", 2);
             Phone.Tap("Minimize");
             Phone.WaitFor(Phone.Logo);
             Phone.WaitFor("Backstage: Iron Valley  [Close]");
             Phone.Tap("Close");
-            Phone.Eventually(() => !Phone.Text.Contains("Backstage: Iron Valley"));
+            Phone.Eventually(() => !Phone.Text.Contains("Backstage: Iron Valley") && Phone.Notification(202) is null);
         }
 
         [Fact]

@@ -126,10 +126,15 @@ namespace PriviTia.ViewModels
 
             player.Opened += () => MainThread.BeginInvokeOnMainThread(() =>
             {
+                player.ShowNotifiction();
                 Title = player.Title;
                 IsOpen = true;
             });
-            player.Closed += () => MainThread.BeginInvokeOnMainThread(() => IsOpen = false);
+            player.Closed += () => MainThread.BeginInvokeOnMainThread(() =>
+            {
+                IsOpen = false;
+                player.CloseNotifiction();
+            });
             player.StateChanged += state => MainThread.BeginInvokeOnMainThread(() =>
             {
                 IsPlaying = state == RadioState.Playing;
