@@ -254,6 +254,7 @@ namespace PriviTia.Tests
             Assert.Contains(progress, Phone.Activity.ReadScreen());
 
             Phone.Tap("Play", 2);
+            Phone.WaitFor("[Pause]");
             Phone.Tap("Minimize");
             Phone.WaitFor(Phone.Logo);
             Phone.WaitFor("Backstage: Iron Valley  [Close]");
