@@ -145,9 +145,13 @@ namespace Com.Google.Android.Exoplayer2
                     return;
                 }
 
-                lock (gate)
-                    if (!token.IsCancellationRequested)
-                        Report(IPlayer.StateReady);
+                // Handed to the main looper as the playback thread does, so a Play running there sets PlayWhenReady first.
+                Looper.MainLooper.Post(() =>
+                {
+                    lock (gate)
+                        if (!token.IsCancellationRequested)
+                            Report(IPlayer.StateReady);
+                });
 
                 using var body = await response.Content.ReadAsStreamAsync(token);
                 var buffer = new byte[4096];
