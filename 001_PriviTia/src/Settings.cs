@@ -28,8 +28,14 @@ namespace PriviTia
         }
         internal static string Password
         {
-            get => Preferences.Get(nameof(Password), string.Empty);
-            set => Preferences.Set(nameof(Password), value);
+            // In secure storage; one that an earlier version kept in plain preferences is read
+            // until the next login stores the password and removes it.
+            get => SecureStorage.GetAsync(nameof(Password)).Result ?? Preferences.Get(nameof(Password), string.Empty);
+            set
+            {
+                SecureStorage.SetAsync(nameof(Password), value).Wait();
+                Preferences.Remove(nameof(Password));
+            }
         }
         internal static bool IsAuthenticated
         {

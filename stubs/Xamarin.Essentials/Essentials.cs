@@ -1,10 +1,14 @@
 // Stand-in for Xamarin.Essentials (only the members this app calls): the served 1.8.1 throws
-// NotImplementedInReferenceAssemblyException off-device. Preferences last in a file, the main
-// thread is Xamarin.Forms' own, and what a phone would open or share is written to standard output.
+// NotImplementedInReferenceAssemblyException off-device. Preferences last in a file, SecureStorage
+// keeps its values there encrypted with a key in a file beside it (standing in for Android's key
+// store), the main thread is Xamarin.Forms' own, and what a phone would open or share is written to
+// standard output.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 
@@ -26,6 +30,8 @@ namespace Xamarin.Essentials
         public static void Set(string key, string value) => Write(key, value);
         public static void Set(string key, int value) => Write(key, value.ToString());
         public static void Set(string key, bool value) => Write(key, value.ToString());
+
+        public static void Remove(string key) => Write(key, null);
 
         public static void Clear()
         {
@@ -53,6 +59,54 @@ namespace Xamarin.Essentials
                 if (value is null) items.Remove(key); else items[key] = value;
                 Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
                 new XDocument(new XElement("Preferences", items.Select(i => new XElement("Item", new XAttribute("Key", i.Key), i.Value)))).Save(FilePath);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Each value AES-encrypted under a random IV and kept in Preferences under "SecureStorage."
+    /// and its key; the AES key is made once and kept in a file beside the preferences, named as
+    /// they are with ".key".
+    /// </summary>
+    public static class SecureStorage
+    {
+        const string Prefix = "SecureStorage.";
+        static readonly object gate = new object();
+
+        public static Task<string> GetAsync(string key)
+        {
+            var stored = Preferences.Get(Prefix + key, null);
+            if (stored is null)
+                return Task.FromResult<string>(null);
+            var data = Convert.FromBase64String(stored);
+            using var aes = Aes.Create();
+            aes.Key = Key();
+            aes.IV = data.Take(16).ToArray();
+            return Task.FromResult(Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, 16, data.Length - 16)));
+        }
+
+        public static Task SetAsync(string key, string value)
+        {
+            var plain = Encoding.UTF8.GetBytes(value ?? throw new ArgumentNullException(nameof(value)));
+            using var aes = Aes.Create();
+            aes.Key = Key();
+            aes.GenerateIV();
+            Preferences.Set(Prefix + key, Convert.ToBase64String(aes.IV.Concat(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length)).ToArray()));
+            return Task.CompletedTask;
+        }
+
+        static byte[] Key()
+        {
+            var path = Path.ChangeExtension(Preferences.FilePath, ".key");
+            lock (gate)
+            {
+                if (!File.Exists(path))
+                {
+                    using var aes = Aes.Create();
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    File.WriteAllBytes(path, aes.Key);
+                }
+                return File.ReadAllBytes(path);
             }
         }
     }

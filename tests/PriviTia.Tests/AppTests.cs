@@ -161,6 +161,7 @@ namespace PriviTia.Tests
             Phone.Tap("Username");
             Phone.Answer("fan", "pass", "OK");
             Phone.WaitFor("[Username  fan]");
+            Assert.DoesNotContain(">pass<", File.ReadAllText(Preferences.FilePath));
             Phone.Tap("Stream quality");
             Phone.Answer("Premium quality (320 kbps)");
             Phone.WaitFor("320kbps");

@@ -30,8 +30,11 @@ namespace PriviTia.Tests
             Assert.Null(Settings.GetBasicAuthorizationHeader());
 
             Settings.Username = "a";
+            Preferences.Set(nameof(Settings.Password), "c");
+            Assert.Equal("Authorization: Basic YTpj", Settings.GetBasicAuthorizationHeader());
             Settings.Password = "b";
             Assert.Equal("Authorization: Basic YTpi", Settings.GetBasicAuthorizationHeader());
+            Assert.Null(Preferences.Get(nameof(Settings.Password), null));
 
             Settings.Password = string.Empty;
             Assert.Equal("Authorization: Basic YTo=", Settings.GetBasicAuthorizationHeader());
