@@ -5,6 +5,7 @@ using PriviTia.Droid;
 using PriviTia.Droid.Dependencies;
 using PriviTia.Server;
 using PriviTia.Views;
+using PowerButton = PriviTia.Views.Controls.PowerButton;
 using System;
 using System.Xml.Linq;
 using System.IO;
@@ -133,9 +134,12 @@ namespace PriviTia.Tests
         {
             Phone.Home();
             var requests = Station.StreamRequests.Count;
+            var activeChanged = false;
+            Phone.Activity.MainPage.Descendants().OfType<PowerButton>().Single().PropertyChanged += (sender, e) => activeChanged |= e.PropertyName == nameof(PowerButton.Active);
 
             Phone.Tap("Play");
             Phone.WaitFor("[Play] (ActiveNormal)");
+            Assert.True(activeChanged);
             Phone.Eventually(() => Station.StreamRequests.Skip(requests).Any(r => r.Path == "/stream/128"));
             Phone.Eventually(() => Phone.Notification(201)?.Actions.Any(a => a.Title == "Pause") == true);
 

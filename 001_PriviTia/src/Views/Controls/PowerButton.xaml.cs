@@ -33,6 +33,8 @@ namespace PriviTia.Views.Controls
 
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
+            base.OnPropertyChanged(propertyName);
+
             // The field holds the last applied value, so the state switches only when Active
             // really changes.
             if (propertyName == nameof(Active) && active != Active)
