@@ -134,7 +134,7 @@ namespace PriviTia.Tests
             Assert.Equal("Morning Riffs #12", podcast.Title);
             Assert.Equal("00:01:30", podcast.Duration);
             Assert.Equal(new[] { "rock", "metal", "albums" }, podcast.Keywords);
-            Assert.NotNull(podcast.Image);
+            Assert.Equal("http://localhost:5080/images/morning-riffs.png", podcast.Image?.ToString());
             Assert.NotNull(podcast.Publication);
 
             using var client = new HttpClient();

@@ -72,13 +72,13 @@ namespace PriviTia.Services
                     var title = podcast.Element(@"title")?.Value;
                     var description = podcast.Element(@"description")?.Value;
                     var pubDateString = podcast.Element(@"pubDate")?.Value;
-                    // The episode's media URL comes from the enclosure's url attribute, not from
-                    // an element's text.
+                    // The episode's media URL comes from the enclosure's url attribute, and its
+                    // image from the itunes:image href attribute, not from an element's text.
                     var url = podcast.Element(@"enclosure")?.Attribute(@"url")?.Value;
                     var subtitle = podcast.Element(nsItunes + @"subtitle")?.Value;
                     var keywords = podcast.Element(nsItunes + @"keywords")?.Value;
                     var duration = podcast.Element(nsItunes + @"duration")?.Value;
-                    var image = podcast.Element(nsItunes + @"image")?.Value;
+                    var image = podcast.Element(nsItunes + @"image")?.Attribute(@"href")?.Value;
                     var pc = new Podcast(title, subtitle, description, duration, image, url, keywords, pubDateString);
 
                     OnReceived(pc);
