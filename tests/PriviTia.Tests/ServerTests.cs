@@ -91,6 +91,8 @@ namespace PriviTia.Tests
             Assert.DoesNotContain("st_sharethis_large", page.Content);
             Assert.DoesNotContain("HardNews Page", page.Content);
             Assert.Contains("<div style=\"color: #FFCC00\">Album</div><div>Steel Horizon</div>", page.Content);
+            Assert.Contains("<div style=\"color: #FFCC00\">Tour</div><div>14 June, Prague</div>", page.Content);
+            Assert.Contains("<div style=\"color: #FFCC00\">Support acts to follow</div><div></div>", page.Content);
             Assert.Contains("src=\"http://localhost:5080/images/steel-horizon.png\"", page.Content);
             Assert.Contains("<font color=\"#FFCC00\">Interview</font>", page.Content);
             Assert.Contains("<font color=\"#CCCCCC\">the band</font>", page.Content);

@@ -162,12 +162,12 @@ namespace PriviTia.Services
                     var breakRows = paragraph.QuerySelectorAll<IHtmlBreakRowElement>(@"br");
                     foreach (var br in breakRows)
                     {
-                        paragraph.RemoveChild(br);
+                        br.RemoveFromParent();
                     }
 
                     // Each base-colored font is taken as a heading, and the text node right after
-                    // it as the value. Both are rebuilt as a highlighted line above a plain line.
-                    // NextSibling is assumed to be present and is not checked for null.
+                    // it as the value. Both are rebuilt as a highlighted line above a plain line; a
+                    // font with no text right after it (the last one, say) gets an empty value.
                     var fonts = paragraph.QuerySelectorAll(@"font").Where(font => font.GetAttribute("color") == FontColorString);
                     foreach (var font in fonts)
                     {
@@ -177,14 +177,14 @@ namespace PriviTia.Services
                         var div2 = document.CreateElement<IHtmlDivElement>();
                         // Strips spaces, dashes and colons from both ends, so " - value:" becomes
                         // "value".
-                        div2.TextContent = font.NextSibling.TextContent.Trim(' ', '-', ':');
+                        div2.TextContent = (font.NextSibling as IText)?.TextContent.Trim(' ', '-', ':');
                         var div = document.CreateElement<IHtmlDivElement>();
                         div.SetAttribute("style", "margin-bottom: 10px");
                         div.Append(div1, div2);
                         paragraph.AppendChild(div);
                         // The original sibling text is cleared and the font removed, so the pair
                         // appears only in the appended div.
-                        font.NextSibling.TextContent = string.Empty;
+                        (font.NextSibling as IText)?.TextContent = string.Empty;
                         font.RemoveFromParent();
                     }
                 }
