@@ -14,7 +14,7 @@ namespace Android.App
 
     public enum NotificationVisibility { Public = 1 }
 
-    public enum NotificationImportance { None = 0 }
+    public enum NotificationImportance { None = 0, Low = 2 }
 
     [System.Flags]
     public enum PendingIntentFlags { CancelCurrent = 1, UpdateCurrent = 2 }
@@ -48,9 +48,14 @@ namespace Android.App
 
     public class NotificationChannel : Java.Lang.Object
     {
-        public NotificationChannel(string id, string name, NotificationImportance importance) => Id = id;
+        public NotificationChannel(string id, string name, NotificationImportance importance)
+        {
+            Id = id;
+            Importance = importance;
+        }
 
         public string Id { get; }
+        public NotificationImportance Importance { get; }
         public string Description { get; set; }
         public NotificationVisibility LockscreenVisibility { get; set; }
 
@@ -62,7 +67,7 @@ namespace Android.App
     {
         static readonly NotificationManager instance = new NotificationManager();
         static readonly Dictionary<int, Notification> posted = new Dictionary<int, Notification>();
-        static readonly HashSet<string> channels = new HashSet<string>();
+        static readonly Dictionary<string, NotificationImportance> channels = new Dictionary<string, NotificationImportance>();
 
         /// <summary>The notifications on the screen now, by id (a copy).</summary>
         public static IReadOnlyDictionary<int, Notification> Posted
@@ -75,7 +80,7 @@ namespace Android.App
         public void CreateNotificationChannel(NotificationChannel channel)
         {
             lock (posted)
-                channels.Add(channel.Id);
+                channels[channel.Id] = channel.Importance;
         }
 
         public void DeleteNotificationChannel(string channelId)
@@ -84,17 +89,22 @@ namespace Android.App
                 channels.Remove(channelId);
         }
 
-        /// <summary>Shows (or updates) the notification; one whose channel does not exist is dropped, as from API 26.</summary>
+        /// <summary>
+        /// Shows (or updates) the notification; one whose channel does not exist, or is of importance
+        /// None (blocked), is dropped, as from API 26.
+        /// </summary>
         public void Notify(int id, Notification notification)
         {
             var line = notification.ToString();
             lock (posted)
             {
-                if (!channels.Contains(notification.ChannelId))
+                if (!channels.TryGetValue(notification.ChannelId, out var importance))
                 {
                     System.Console.Error.WriteLine($"No channel found for notification {id} (channel {notification.ChannelId})");
                     return;
                 }
+                if (importance == NotificationImportance.None)
+                    return;
                 var unchanged = posted.TryGetValue(id, out var shown) && shown.ToString() == line;
                 posted[id] = notification;
                 if (unchanged)

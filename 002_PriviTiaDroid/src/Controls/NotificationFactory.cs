@@ -115,8 +115,8 @@ namespace PriviTia.Droid.Controls
                 return; 
             }
 
-            // Importance None keeps the channel silent with no popup.
-            NotificationChannel channel = new NotificationChannel(channelId, channelName, NotificationImportance.None);
+            // Importance Low keeps the channel silent with no popup.
+            NotificationChannel channel = new NotificationChannel(channelId, channelName, NotificationImportance.Low);
             channel.EnableLights(true);
             channel.SetShowBadge(true);
             channel.Description = channelName;
