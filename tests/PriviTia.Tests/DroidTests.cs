@@ -110,7 +110,7 @@ namespace PriviTia.Tests
             AudioManager.SimulateFocusChange(AudioFocus.Gain);
             await Until(() => radio.Volume == volume);
             AudioManager.SimulateFocusChange(AudioFocus.LossTransient);
-            await Until(() => radio.Volume == 1f);
+            await Until(() => radio.Volume == 0.2f);
             AudioManager.SimulateFocusChange(AudioFocus.Gain);
             await Until(() => radio.Volume == volume);
             Assert.Equal(RadioState.Playing, radio.Last);

@@ -311,9 +311,8 @@ namespace PriviTia.Droid.Controls
 
         protected override void LossTransient()
         {
-            // On transient loss the volume is set to 1 instead of ducking; Gain later restores the
-            // saved volume.
-            player.Volume = 1f;
+            // On transient loss the volume ducks; Gain later restores the saved volume.
+            player.Volume = 0.2f;
         }
 
         #endregion

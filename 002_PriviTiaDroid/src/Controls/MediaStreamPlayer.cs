@@ -131,7 +131,8 @@ namespace PriviTia.Droid.Controls
 
         protected override void LossTransient()
         {
-            player.SetVolume(1f, 1f);
+            // Ducks; Gain later restores the saved volume.
+            player.SetVolume(0.2f, 0.2f);
         }
 
         #endregion
