@@ -193,7 +193,8 @@ namespace PriviTia.Droid.Controls
             if (extraHeaders != null && extraHeaders.Length > 0)
             {
                 // With headers the ExoPlayer is rebuilt from scratch and the listener moved to the
-                // new instance; mediaSession still refers to the old player.
+                // new instance; a media session is made again for it, as a session's connector
+                // keeps the player it was given.
                 player.RemoveListener(this);
                 player.Release();
                 player.Dispose();
@@ -203,6 +204,14 @@ namespace PriviTia.Droid.Controls
 
                 player = new ExoPlayer.Builder(context).Build();
                 player.AddListener(this);
+
+                if (mediaSession is not null)
+                {
+                    mediaSession.Release();
+                    mediaSession = MediaFactory.CreateMediaSession(this, player, LiveStreamActions);
+                    mediaSession.Active = true;
+                    SetCurrentTitle(currentTitle);
+                }
             }
 
             source = MediaFactory.CreateMediaSource(uri, extraHeaders);
