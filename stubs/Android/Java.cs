@@ -1,5 +1,6 @@
 // Stand-in for Java's exceptions (Java.Lang) and its URL connection (Java.Net): a connection makes a
-// real HTTP request with System.Net.Http and reads only the status code.
+// real HTTP request with System.Net.Http, reads only the status code and holds the response until
+// Disconnect.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -61,7 +62,7 @@ namespace Java.Net
 
     public class HttpURLConnection : URLConnection
     {
-        int? responseCode;
+        HttpResponseMessage response;
 
         internal HttpURLConnection(string url) : base(url) { }
 
@@ -70,14 +71,15 @@ namespace Java.Net
         {
             get
             {
-                if (responseCode is null)
+                if (response is null)
                 {
                     using var request = Http.Request(Url, Properties);
-                    using var response = Http.Client.Send(request, HttpCompletionOption.ResponseHeadersRead);
-                    responseCode = (int)response.StatusCode;
+                    response = Http.Client.Send(request, HttpCompletionOption.ResponseHeadersRead);
                 }
-                return responseCode.Value;
+                return (int)response.StatusCode;
             }
         }
+
+        public void Disconnect() => response?.Dispose();
     }
 }

@@ -70,12 +70,19 @@ namespace PriviTia.Droid.Dependencies
                 // becomes "YTpi".
                 string authText = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Join(':', user, pass)));
 
-                HttpURLConnection connection = new URL(url).OpenConnection() as HttpURLConnection;
+                using HttpURLConnection connection = new URL(url).OpenConnection() as HttpURLConnection;
 
                 connection.SetRequestProperty("Authorization", "Basic " + authText);
                 // Reading ResponseCode performs the request synchronously, which is why this runs
                 // inside Task.Run.
-                return connection.ResponseCode != 401;
+                try
+                {
+                    return connection.ResponseCode != 401;
+                }
+                finally
+                {
+                    connection.Disconnect();
+                }
             });
         }
     }
