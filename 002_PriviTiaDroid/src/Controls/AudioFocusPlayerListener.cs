@@ -71,6 +71,12 @@ namespace PriviTia.Droid.Controls
 
                 error.Dispose();
             }
+            else
+            {
+                // Any other error leaves the player idle: playback stops as on a loss of focus, so
+                // it is not still shown as playing.
+                Loss();
+            }
         }
 
         #endregion
