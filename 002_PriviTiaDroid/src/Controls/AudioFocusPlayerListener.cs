@@ -31,6 +31,11 @@ namespace PriviTia.Droid.Controls
         private int defaultVolume;
         private bool resumeOnFocusGain;
 
+        /// <summary>
+        /// The player volume both players duck to on a transient loss.
+        /// </summary>
+        protected const float DuckVolume = 0.2f;
+
         protected abstract void Gain(bool resumeOnFocusGain, float volume);
         protected abstract bool Loss();
         protected abstract void LossTransient();

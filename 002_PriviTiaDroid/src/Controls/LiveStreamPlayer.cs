@@ -321,7 +321,7 @@ namespace PriviTia.Droid.Controls
         protected override void LossTransient()
         {
             // On transient loss the volume ducks; Gain later restores the saved volume.
-            player.Volume = 0.2f;
+            player.Volume = DuckVolume;
         }
 
         #endregion

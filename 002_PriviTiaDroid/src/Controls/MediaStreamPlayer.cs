@@ -131,8 +131,7 @@ namespace PriviTia.Droid.Controls
 
         protected override void LossTransient()
         {
-            // Ducks; Gain later restores the saved volume.
-            player.SetVolume(0.2f, 0.2f);
+            player.SetVolume(DuckVolume, DuckVolume);
         }
 
         #endregion
