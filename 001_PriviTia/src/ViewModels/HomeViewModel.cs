@@ -19,9 +19,9 @@ namespace PriviTia.ViewModels
             // Seeded from the stored setting so the title shows before any stream switch.
             Source = Settings.Source.Title;
 
-            Events.SourceChanged += OnSignalsSourceChanged;
+            Events.SourceChanged += OnSourceChanged;
         }
 
-        void OnSignalsSourceChanged(RadioStream source) => Source = source.Title;
+        void OnSourceChanged(RadioStream source) => Source = source.Title;
     }
 }

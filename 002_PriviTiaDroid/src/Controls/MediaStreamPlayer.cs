@@ -92,7 +92,7 @@ namespace PriviTia.Droid.Controls
             Progress?.Invoke(args);
 
             // Preparation ends in Stopped; playback needs an explicit Play.
-            OnSourceChanged(PlayerStates.Stopped);
+            OnStateChanged(PlayerStates.Stopped);
         }
 
         private void OnTimerElapsed(object? sender, ElapsedEventArgs e)
@@ -148,7 +148,7 @@ namespace PriviTia.Droid.Controls
                 return;
             }
 
-            OnSourceChanged(PlayerStates.Loading);
+            OnStateChanged(PlayerStates.Loading);
 
             // Reset is required before SetDataSource, which throws if called on an already
             // initialised player.
@@ -158,7 +158,7 @@ namespace PriviTia.Droid.Controls
             player.Prepare();
         }
 
-        public void OnSourceChanged(PlayerStates state)
+        public void OnStateChanged(PlayerStates state)
         {
             this.state = state;
 
@@ -190,14 +190,14 @@ namespace PriviTia.Droid.Controls
             player.Start();
             timer.Start();
 
-            OnSourceChanged(PlayerStates.Playing);
+            OnStateChanged(PlayerStates.Playing);
         }
 
         public void Stop()
         {
             // Unlike Play there is no guard, so Stop always raises Stopped even when already
             // paused.
-            OnSourceChanged(PlayerStates.Stopped);
+            OnStateChanged(PlayerStates.Stopped);
 
             timer.Stop();
             player.Pause();

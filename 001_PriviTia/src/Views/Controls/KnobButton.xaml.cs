@@ -15,7 +15,7 @@ namespace PriviTia.Views.Controls
             typeof(KnobButton),
             null,
             defaultBindingMode: BindingMode.TwoWay,
-            propertyChanged: ActivePropertyChanged);
+            propertyChanged: CaptionPropertyChanged);
 
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(
             "Command",
@@ -80,7 +80,7 @@ namespace PriviTia.Views.Controls
         /// <summary>
         /// A null caption leaves the label's previous text in place.
         /// </summary>
-        private static void ActivePropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        private static void CaptionPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             if (bindable is KnobButton button)
             {

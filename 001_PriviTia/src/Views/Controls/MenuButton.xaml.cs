@@ -48,7 +48,7 @@ namespace PriviTia.Views.Controls
 
 
 		public static readonly BindableProperty CaptionProperty = BindableProperty.Create(
-			nameof(Caption), typeof(string), typeof(MenuButton), null, BindingMode.OneWay, null, ActivePropertyChanged);
+			nameof(Caption), typeof(string), typeof(MenuButton), null, BindingMode.OneWay, null, CaptionPropertyChanged);
 		public string Caption
 		{
 			get => (string)GetValue(CaptionProperty);
@@ -68,7 +68,7 @@ namespace PriviTia.Views.Controls
 		/// <summary>
 		/// A null caption is not a string, so the label keeps its previous text.
 		/// </summary>
-		private static void ActivePropertyChanged(BindableObject bindable, object oldValue, object newValue)
+		private static void CaptionPropertyChanged(BindableObject bindable, object oldValue, object newValue)
 		{
 			if (bindable is MenuButton self && newValue is string caption)
 			{
