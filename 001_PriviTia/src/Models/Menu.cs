@@ -41,9 +41,7 @@ namespace PriviTia.Models
             {
                 var caption = e.Attribute("Caption")?.Value;
                 var url = e.Attribute("Url")?.Value;
-                var menu = new Menu(caption, url);
-
-                list.Add(menu);
+                list.Add(new Menu(caption, url));
             }
         }
     }

@@ -79,9 +79,7 @@ namespace PriviTia.Services
                     var keywords = podcast.Element(nsItunes + @"keywords")?.Value;
                     var duration = podcast.Element(nsItunes + @"duration")?.Value;
                     var image = podcast.Element(nsItunes + @"image")?.Attribute(@"href")?.Value;
-                    var pc = new Podcast(title, subtitle, description, duration, image, url, keywords, pubDateString);
-
-                    OnReceived(pc);
+                    OnReceived(new Podcast(title, subtitle, description, duration, image, url, keywords, pubDateString));
                 }
 
                 return true;

@@ -66,8 +66,7 @@ namespace PriviTia.Services
                     var summary = tour.Element(@"title")?.Value;
                     var link = tour.Element(@"link")?.Value;
                     var description = tour.Element(@"description")?.Value;
-                    var th = new Tour(summary, link, description);
-                    OnReceived(th);
+                    OnReceived(new Tour(summary, link, description));
                 }
 
                 return true;

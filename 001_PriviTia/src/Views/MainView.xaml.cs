@@ -17,9 +17,8 @@ namespace PriviTia.Views
 
         protected override bool OnBackButtonPressed()
         {
-            var onBackButton = Events.OnBackButton();
             // A false result consumes the press without prompting.
-            if (!onBackButton)
+            if (!Events.OnBackButton())
                 return true;
              
             // The override must return synchronously, so the quit prompt runs afterwards;
