@@ -16,8 +16,8 @@ namespace PriviTia
         internal static RadioStream Source => RadioStreamCollection.Sources[Quality];
         internal static RadioStreamQuality Quality
         {
-            // Saved as a number; defaults to 1 when unset.
-            get => (RadioStreamQuality)(byte)Preferences.Get(nameof(Quality), 1);
+            // Saved as a number; Standard when unset.
+            get => (RadioStreamQuality)Preferences.Get(nameof(Quality), (int)RadioStreamQuality.Standard);
             set => Preferences.Set(nameof(Quality), (byte)value);
         }
 
@@ -53,7 +53,7 @@ namespace PriviTia
             var base64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials));
 
             // E.g. "a" and "b" give "Authorization: Basic YTpi".
-            return $"{"Authorization"}: {"Basic"} {base64}";
+            return $"Authorization: Basic {base64}";
         }
 
         /// <summary>

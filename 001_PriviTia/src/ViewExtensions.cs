@@ -21,7 +21,7 @@ namespace PriviTia
         public static void CancelAnimation(this VisualElement self)
         {
             // Aborting by name stops any running ColorTo animation on this element.
-            Xamarin.Forms.AnimationExtensions.AbortAnimation(self, "ColorTo");
+            self.AbortAnimation("ColorTo");
         }
 
         static Task<bool> ColorAnimation(VisualElement element, string name, Func<double, Color> transform, Action<Color> callback, uint length, Easing easing)
@@ -30,10 +30,7 @@ namespace PriviTia
             TaskCompletionSource<bool> taskCompletionSource = new TaskCompletionSource<bool>();
             // Ticks every 16 ms, about 60 frames per second; the task completes with the finished
             // callback's cancelled flag.
-            element.Animate(name, transform, callback, 16u, length, easing, delegate (Color v, bool c)
-            {
-                taskCompletionSource.SetResult(c);
-            });
+            element.Animate(name, transform, callback, 16, length, easing, (v, c) => taskCompletionSource.SetResult(c));
             return taskCompletionSource.Task;
         }
     }
