@@ -171,16 +171,16 @@ namespace PriviTia.Services
                     var fonts = paragraph.QuerySelectorAll(@"font").Where(font => font.GetAttribute("color") == FontColorString);
                     foreach (var font in fonts)
                     {
-                        var div1 = document.CreateElement<IHtmlDivElement>();
-                        div1.SetAttribute("style", "color: #FFCC00");
-                        div1.TextContent = font.TextContent;
-                        var div2 = document.CreateElement<IHtmlDivElement>();
+                        var heading = document.CreateElement<IHtmlDivElement>();
+                        heading.SetAttribute("style", $"color: {HighlightColorString}");
+                        heading.TextContent = font.TextContent;
+                        var value = document.CreateElement<IHtmlDivElement>();
                         // Strips spaces, dashes and colons from both ends, so " - value:" becomes
                         // "value".
-                        div2.TextContent = (font.NextSibling as IText)?.TextContent.Trim(' ', '-', ':');
+                        value.TextContent = (font.NextSibling as IText)?.TextContent.Trim(' ', '-', ':');
                         var div = document.CreateElement<IHtmlDivElement>();
                         div.SetAttribute("style", "margin-bottom: 10px");
-                        div.Append(div1, div2);
+                        div.Append(heading, value);
                         paragraph.AppendChild(div);
                         // The original sibling text is cleared and the font removed, so the pair
                         // appears only in the appended div.
