@@ -232,8 +232,7 @@ namespace PriviTia.Droid.Controls
                 return;
             }
 
-            Android.Support.V4.Media.MediaMetadataCompat metadata = MediaFactory.CreateMetadata(title);
-            mediaSession.SetMetadata(metadata);
+            mediaSession.SetMetadata(MediaFactory.CreateMetadata(title));
 
             NotificationMessager.SetSessionToken(messenger, notificationId, state, currentTitle, mediaSession.SessionToken);
         }
@@ -298,7 +297,7 @@ namespace PriviTia.Droid.Controls
 
         #endregion
 
-        #region AudioFodus
+        #region Audio Focus
 
         protected override void Gain(bool resumeOnFocusGain, float volume)
         {

@@ -100,8 +100,7 @@ namespace PriviTia.Droid.Controls {
             // replaces the value set above.
             factory.AddExtraHeaders(extraHeaders);
 
-            Android.Net.Uri aUri = Android.Net.Uri.Parse(uri.ToString());
-            return new ProgressiveMediaSource.Factory(factory).CreateMediaSource(aUri);
+            return new ProgressiveMediaSource.Factory(factory).CreateMediaSource(Android.Net.Uri.Parse(uri.ToString()));
         }
 
         private static void AddExtraHeaders(this DefaultHttpDataSourceFactory factory, string[] extraHeaders) {

@@ -88,8 +88,7 @@ namespace PriviTia.Droid.Controls
 
         private void OnPlayerPrepared(object sender, EventArgs e)
         {
-            MediaStreamProgressEventArgs args = new MediaStreamProgressEventArgs(player.CurrentPosition, player.Duration);
-            Progress?.Invoke(args);
+            Progress?.Invoke(new MediaStreamProgressEventArgs(player.CurrentPosition, player.Duration));
 
             // Preparation ends in Stopped; playback needs an explicit Play.
             OnStateChanged(PlayerStates.Stopped);
@@ -103,8 +102,7 @@ namespace PriviTia.Droid.Controls
                 return;
             }
 
-            MediaStreamProgressEventArgs args = new MediaStreamProgressEventArgs(player.CurrentPosition, player.Duration);
-            Progress?.Invoke(args);
+            Progress?.Invoke(new MediaStreamProgressEventArgs(player.CurrentPosition, player.Duration));
         }
 
         #endregion

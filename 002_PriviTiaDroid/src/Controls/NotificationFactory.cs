@@ -60,11 +60,9 @@ namespace PriviTia.Droid.Controls
                 return new MediaStyle();
             }
 
-            MediaStyle mediaStyle = new MediaStyle()
+            return new MediaStyle()
                 .SetShowActionsInCompactView(new int[] { 0 })
                 .SetMediaSession(token);
-
-            return mediaStyle;
         }
 
         public static NotificationCompat.Action CreateActions(PlayerStates state)
