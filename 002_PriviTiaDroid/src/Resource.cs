@@ -1,8 +1,7 @@
 namespace PriviTia.Droid
 {
     /// <summary>
-    /// Ids of the drawables in Resources/drawable, as the Android build numbers them; MediaFactory
-    /// names two of them by number (the display icon and the album art).
+    /// Ids of the drawables in Resources/drawable, as the Android build numbers them.
     /// </summary>
     public partial class Resource
     {

@@ -19,12 +19,8 @@ namespace PriviTia.Droid.Controls {
     /// </summary>
     static class MediaFactory {
 
-        /// <summary>
-        /// Resource ids are fixed numbers, so they must match the generated resource table of this
-        /// build or the decoded bitmaps come back null.
-        /// </summary>
-        private const int DisplayIconResourceId = 2131165368;
-        private const int ArtResourceId = 2131165276;
+        private const int DisplayIconResourceId = Resource.Drawable.privitia_logo;
+        private const int ArtResourceId = Resource.Drawable.album_art;
 
         private static readonly string UserAgent =
             Util.GetUserAgent(Platform.AppContext, "PriviTia.com Android");
