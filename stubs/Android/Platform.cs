@@ -37,7 +37,7 @@ namespace Android.Runtime
 
 namespace Android.OS
 {
-    public enum BuildVersionCodes { Q = 29 }
+    public enum BuildVersionCodes { M = 23, O = 26, Q = 29 }
 
     public static class Build
     {

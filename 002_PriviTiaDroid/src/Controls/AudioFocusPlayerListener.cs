@@ -138,7 +138,7 @@ namespace PriviTia.Droid.Controls
 
         protected void RequestAudioFocus()
         {
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 // A new request object is created on every call, replacing the one saved earlier.
                 audioFocus = MediaFactory.CreateAudioFocus(this);

@@ -43,7 +43,7 @@ namespace PriviTia.Droid.Controls
                 .SetColor((int)Color.Black);
 
             // Notification categories are set only on API 26 and above.
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 builder.SetCategory(Notification.CategoryService);
             }
@@ -100,7 +100,7 @@ namespace PriviTia.Droid.Controls
         public static void CreateChannel(string channelId, string channelName)
         {
             // Channels exist only from API 26; older versions use the notification without one.
-            if ((int)Build.VERSION.SdkInt < 26)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 return;
             }
@@ -131,7 +131,7 @@ namespace PriviTia.Droid.Controls
             // channels exist.
             NotificationManager.FromContext(context).Cancel(notificationId);
 
-            if ((int)Build.VERSION.SdkInt < 26)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 return;
             }
@@ -145,7 +145,7 @@ namespace PriviTia.Droid.Controls
 
             // Below API 23 a ComponentName is built directly; newer versions resolve the class
             // name relative to the package.
-            if ((int)Build.VERSION.SdkInt < 23)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.M)
             {
                 return new ComponentName(context, typeof(TService).Name);
             }
